@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using DBMapper;
 using Utils;
-using KDC.Common;
 
 namespace UI
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Utils;
-using KDC.Common;
 
 namespace UI
 {

@@ -28,8 +28,8 @@ namespace UI
         public ButtonClickDelegate ButtonClick { get; set; }
       
         /// <summary>
-        /// When T is mapped and the member is a mapped property, DBMapper saves Current and
-        /// SaveField is not called. value itself is not passed on that path.
+        /// When T is mapped and the member is a mapped property, value is put into Current and
+        /// DBMapper saves that column; SaveField is not called.
         /// </summary>
         public void UpdateValue(object value, FieldManager field)
         {
@@ -39,6 +39,7 @@ namespace UI
                 DBMapper.MappedProperty mp = map.GetByPropertyName(field.Cell.Member);
                 if (mp != null)
                 {
+                    mp.Property.SetValue(Current, value, null);
                     DBMapper.Service.Saver.Update(Current, mp);
                     return;
                 }

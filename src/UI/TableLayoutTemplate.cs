@@ -276,7 +276,7 @@ namespace UI
         /// </summary>
         public class CellLayoutTemplate
         {
-            public Utils.FieldManager Field { get; set; }
+            public FieldManager Field { get; set; }
 
             Dictionary<string, string> attributes = new Dictionary<string, string>();
 

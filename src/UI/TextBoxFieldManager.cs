@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Utils;
-using KDC.Common;
 
 namespace UI
 {

@@ -17,6 +17,8 @@ using System.IO.Compression;
 
 namespace Utils
 {
+    public enum DataGridDialogSelectMode { None, Single }
+
     public class DataGridDialog : Form
     {
         private int? width_;

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using DBMapper;
 using Utils;
-using KDC.Common;
 
 namespace Utils
 {

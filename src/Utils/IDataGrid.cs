@@ -1,8 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 
 namespace Utils
 {
+    public delegate void DataGridInit(List<DataGridColumn> columns);
+    public delegate void DataGridCellBound(object item, int columnIndex, object value, string displayedValue);
+    public delegate void DataGridEvent();
+    public delegate IDbConnection GetConnectionMethod();
+    public delegate void CustomMethod();
+
     public interface IDataGrid
     {
         event DataGridInit OnInit;

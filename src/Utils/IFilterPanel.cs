@@ -2,6 +2,8 @@ using System.Windows.Forms;
 
 namespace Utils
 {
+    public delegate void FilterPanelEvent();
+
     public interface IFilterPanel
     {
         event FilterPanelEvent OnFilter;

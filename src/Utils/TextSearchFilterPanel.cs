@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Reflection;
-using KDC.Common;
 using UI;
 using DBMapper;
 

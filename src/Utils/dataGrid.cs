@@ -10,6 +10,8 @@ using System.Reflection;
 
 namespace Utils
 {
+    public enum DataGridValuesEditorType { SwitchByClick, ComboboxDialog, MultiSelect }
+
     /// <summary>
     /// Display and editing settings for one mapped property shown as a grid column.
     /// </summary>
