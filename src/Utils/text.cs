@@ -149,8 +149,9 @@ namespace Utils
         
         public static String MoneyToText(float money)
         {
-            int doll = (int)Math.Floor(money);
-            int cent = (int)Math.Floor((money - doll) * 100);
+            int cents = (int)Math.Round(money * 100);
+            int doll = cents / 100;
+            int cent = cents % 100;
             String sdoll = doll <= 0 ? "" : NumberToText(doll) + " Dollar" + (doll > 1 ? "s" : "");
             String scent = cent <= 0 ? "" : NumberToText(cent) + " cent" + (cent > 1 ? "s" : "");
             return (sdoll + " " + scent).Trim();
