@@ -119,7 +119,7 @@ public class DTime
     {
         string s = ToMMddyyyy(d1, "/");
         // The same day is printed once instead of as a range.
-        if (d1 != d2)
+        if (d1.Date != d2.Date)
             s += " - " + ToMMddyyyy(d2, "/");        
         return s;
     }

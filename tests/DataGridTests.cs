@@ -10,7 +10,7 @@ using Xunit;
 
 public class DataGridTests : IDisposable
 {
-    const int Id = 0, Name = 1, Active = 2, Born = 3, Tags = 4, Level = 5;
+    const int Id = 0, Name = 1, Active = 2, Born = 3, Tags = 4, Level = 5, Phone = 6;
 
     readonly Db db = new Db("Ann", "Bob", "Cid");
     readonly DataGridView view = new DataGridView { AllowUserToAddRows = false };
@@ -42,7 +42,7 @@ public class DataGridTests : IDisposable
     [Fact]
     public void DialogListsFiltersAndAddsRows()
     {
-        var data = new DataGrid<Person>(null, x => x.Id, x => x.Name) { FilterPanel = new TextSearchFilterPanel<Person>() };
+        var data = new DataGrid<Person>(null, x => x.Id, x => x.Name, x => x.Active) { FilterPanel = new TextSearchFilterPanel<Person>() };
         List<string> listed = null, filtered = null, pending = null, saved = null;
         Ui.Answer<DataGridDialog>(d =>
         {
@@ -56,6 +56,7 @@ public class DataGridTests : IDisposable
             tools["Add new"].PerformClick();
             Ui.Answer<AskText>(t => { t.Value = " Dot "; Ui.Click(t, "Ok"); });
             Ui.Raise(grid, "OnCellMouseDoubleClick", DoubleClick(Name, 0));
+            Ui.Raise(grid, "OnCellMouseDoubleClick", DoubleClick(Active, 1));
             pending = Column(grid, Id);
             tools["Save"].PerformClick();
             saved = Column(grid, Id);
@@ -68,6 +69,7 @@ public class DataGridTests : IDisposable
         Assert.Equal(new[] { "*", "2" }, pending);
         Assert.Equal(new[] { "4", "2" }, saved);
         Assert.Equal("Dot", db.Scalar("SELECT Name FROM people WHERE Id = 4"));
+        Assert.Equal(1L, db.Scalar("SELECT Active FROM people WHERE Id = 2"));
     }
 
     [Fact]
@@ -150,8 +152,12 @@ public class DataGridTests : IDisposable
         data.EditCell(bob, Born);
         Ui.Answer<AskText>(f => { Ui.Find<MaskedTextBox>(f).Text = "Rob "; Ui.Click(f, "Ok"); });
         data.EditCell(bob, Name);
+        bob.Phone = "XY-0001";
+        data.Get(x => x.Phone).Mask = ">LL-0000";
+        Ui.Answer<AskText>(f => Ui.Click(f, "Ok"));
+        data.EditCell(bob, Phone);
 
-        Assert.Equal(new object[] { "Rob", 1L, 5L, "x;y;q", new DateTime(2001, 2, 3) }, db.Row("SELECT Name, Active, Level, Tags, Born FROM people WHERE Id = 2"));
+        Assert.Equal(new object[] { "Rob", 1L, 5L, "x;y;q", new DateTime(2001, 2, 3), "XY-0001" }, db.Row("SELECT Name, Active, Level, Tags, Born, Phone FROM people WHERE Id = 2"));
         Assert.Equal("Rob", view[Name, 1].Value);
     }
 

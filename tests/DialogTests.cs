@@ -27,6 +27,9 @@ public class AskDialogTests
         Ui.Answer<AskText>(f => { Ui.Find<MaskedTextBox>(f).Text = "123456789"; Ui.Click(f, "Ok"); });
         Assert.Equal(DialogResult.OK, ask.ShowDialog());
         Assert.Equal("123-45-6789", ask.Value);
+        var kept = new AskText { Value = "XY-0001" };
+        kept.Mask = ">LL-0000";
+        Assert.Equal("XY-0001", kept.Value);
     }
 
     [Fact]
@@ -104,6 +107,7 @@ public class ProgressFormTests
             Assert.Equal("Step 2", Ui.Find<Label>(form).Text);
             Assert.Equal(5, Ui.Find<ProgressBar>(form, p => p.Visible).Value);
             Assert.False(close.Enabled);
+            Assert.InRange(close.Bottom, 0, form.ClientSize.Height);
 
             Assert.False(form.NeedToStop);
             Ui.Click(form, "Stop");
@@ -112,6 +116,9 @@ public class ProgressFormTests
 
             form.SetProgress(10);
             Assert.True(close.Enabled);
+            form.SetRange(100, 200);
+            form.SetSubRange(1000, 2000);
+            Assert.Equal(100, Ui.Find<ProgressBar>(form, p => p.Visible).Value);
         }
     }
 
@@ -122,16 +129,16 @@ public class ProgressFormTests
         DBMapper.IProgress progress = form;
         form.Show();
         form.UseLog = true;
-        progress.Title("Import");
+        progress.Title("Import {2024-Q1}");
         progress.Range(0, 100);
         progress.Progress(3);
         progress.Message("hidden");
         progress.Progress(20);
-        progress.Message("shown");
+        progress.Message("Customer {A7}");
         progress.Log("line");
         progress.SubProgress = true;
-        Assert.Equal("Import", form.Text);
-        Assert.Equal("shown", Ui.Find<Label>(form).Text);
+        Assert.Equal("Import {2024-Q1}", form.Text);
+        Assert.Equal("Customer {A7}", Ui.Find<Label>(form).Text);
         Assert.Contains("line", Ui.Find<TextBox>(form).Text);
         Assert.True(progress.Abort());
         Assert.False(form.Visible);

@@ -63,6 +63,7 @@ public class DTimeTests
         Assert.Equal(new TimeSpan(19, 30, 0), DTime.PM_AMTimeFrom("7:30 pm"));
         Assert.Equal(new TimeSpan(12, 15, 0), DTime.PM_AMTimeFrom("12:15 PM"));
         Assert.Equal("03/07/2024 - 03/08/2024", DTime.IntervalText(When, new DTime(new DateTime(2024, 3, 8))));
+        Assert.Equal("03/07/2024", DTime.IntervalTextEx(new DateTime(2024, 3, 7, 9, 0, 0), new DateTime(2024, 3, 7, 17, 0, 0)));
     }
 
     [Fact]
@@ -274,6 +275,8 @@ public class PackTests
         var secret = des.Encrypt3DES("sixteen chars ok");
         Assert.NotEqual("sixteen chars ok", secret);
         Assert.Equal("sixteen chars ok", des.Decrypt3DES(secret));
+        var latin = new Crypto3DES("Schlüss1") { Encoding = Encoding.GetEncoding("ISO-8859-1") };
+        Assert.Equal("sixteen chars ok", latin.Decrypt3DES(latin.Encrypt3DES("sixteen chars ok")));
     }
 }
 
@@ -366,5 +369,18 @@ public class LoggerTests : IDisposable
         var file = File.ReadAllLines(path);
         Assert.Equal(3, file.Length);
         Assert.EndsWith("\tplain", file[0]);
+
+        var trace = new StringWriter();
+        var listener = new System.Diagnostics.TextWriterTraceListener(trace);
+        System.Diagnostics.Trace.Listeners.Add(listener);
+        LoadOrders();
+        System.Diagnostics.Trace.Listeners.Remove(listener);
+        Assert.Equal(new[] { "LoadOrders called by LevelsAndFlagsChooseWhatIsWritten", "End of LoadOrders" }, trace.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    static void LoadOrders()
+    {
+        Logger.FuncStart();
+        Logger.FuncEnd();
     }
 }

@@ -30,7 +30,8 @@ public class HttpTests : IDisposable
         return port;
     }
 
-    // Answers every request with its method, content type and body, in UTF-8.
+    // Answers every request with its method, content type and body, in UTF-8, keeping the
+    // connection open as a server that sends the length does.
     void Serve()
     {
         while (server.IsListening)
@@ -40,6 +41,7 @@ public class HttpTests : IDisposable
             string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
             var reply = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.ContentType + " " + body + " ø");
             context.Response.ContentType = "text/plain; charset=utf-8";
+            context.Response.ContentLength64 = reply.Length;
             context.Response.OutputStream.Write(reply, 0, reply.Length);
             context.Response.Close();
         }

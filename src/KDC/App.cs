@@ -3,7 +3,7 @@ using System.Drawing;
 namespace KDC
 {
     /// <summary>
-    /// Application-wide settings; the calling program sets Icon, and the library's forms show it.
+    /// Application-wide settings; the calling program sets Icon, and the login form shows it.
     /// </summary>
     public static class App
     {

@@ -655,7 +655,7 @@ namespace Utils
 
             // A pending new item is changed only in memory until SaveNewItem writes it. Existing
             // rows update just this column.
-            if (!IsNewItemMode)
+            if (!(IsNewItemMode && item == NewItem))
             {
                 try
                 {

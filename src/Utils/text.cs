@@ -72,7 +72,7 @@ namespace Utils
         {
             DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
 
-            DES.Key = System.Text.Encoding.UTF8.GetBytes(this.Key);
+            DES.Key = Encoding.GetBytes(this.Key);
 
             DES.Mode = CipherMode.ECB;
 

@@ -98,6 +98,8 @@ namespace Utils
                 response = result;
             }
 
+            resp.Close();
+
             return ok;
         }
 
@@ -203,11 +205,13 @@ namespace Utils
             indent_ -= (uint)step;
         }
 
+        // MethodName and CallerName are read from FuncStart and FuncEnd: they name the method that
+        // called the one that reads them, and that method's caller.
         public static string MethodName
         {
             get
             {
-                StackFrame stackFrame = new StackFrame();
+                StackFrame stackFrame = new StackFrame(2);
                 System.Reflection.MethodBase mb = stackFrame.GetMethod();
                 return mb.Name;
             }
@@ -217,7 +221,7 @@ namespace Utils
             get
             {
                 StackTrace stackTrace = new StackTrace();
-                StackFrame stackFrame = stackTrace.GetFrame(1);
+                StackFrame stackFrame = stackTrace.GetFrame(3);
                 System.Reflection.MethodBase mb = stackFrame.GetMethod();
                 return mb.Name;
             }

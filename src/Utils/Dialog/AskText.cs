@@ -26,9 +26,12 @@ namespace Utils.Dialog
             set { tbValue.Text = value; }
         }
 
+        /// <summary>
+        /// Setting the mask keeps the text already given as Value.
+        /// </summary>
         public string Mask
         {
-            set { tbValue.Mask = value; }
+            set { var text = tbValue.Text; tbValue.Mask = value; tbValue.Text = text; }
         }
 
         /// <summary>

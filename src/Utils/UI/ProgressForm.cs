@@ -21,7 +21,7 @@ namespace Utils.UI
             if (teLog.Visible = useLog_)
                 Height = teLog.Bottom + 50;
             else
-                Height = teLog.Top;
+                ClientSize = new Size(ClientSize.Width, teLog.Top);
         }
         int previousValue = 0;
         private System.ComponentModel.IContainer components = null;
@@ -45,29 +45,29 @@ namespace Utils.UI
         }
         public void SetTitle(String title, params object[] args)
         {
-            Text = args == null ? title : String.Format(title, args);
+            Text = args == null || args.Length == 0 ? title : String.Format(title, args);
             Application.DoEvents();
         }
 
         public void SetText(String text, params object[] args)
         {
-            lblTitle.Text = args == null ? text : String.Format(text, args);
+            lblTitle.Text = args == null || args.Length == 0 ? text : String.Format(text, args);
             Application.DoEvents();
         }
 
         public void SetRange(int min, int max)
         {
-            pbProgress.Value = min;
             pbProgress.Minimum = min;
             pbProgress.Maximum = max;
+            pbProgress.Value = min;
             Application.DoEvents();
         }
 
         public void SetSubRange(int min, int max)
         {
-            subProgress.Value = min;
             subProgress.Minimum = min;
             subProgress.Maximum = max;
+            subProgress.Value = min;
             Application.DoEvents();
         }
 
