@@ -134,8 +134,8 @@ public class DTime
     /// <summary>
     /// Parses "h:mm AM" or "h:mm PM". The hour is the text before the first colon, and the minutes
     /// are the text between the colon and the marker. The marker match ignores case. For example,
-    /// "7:30 PM" gives 19:30 and "12:15 PM" stays 12:15. Text without a colon or marker gives
-    /// TimeSpan.Zero. Non-numeric parts throw.
+    /// "7:30 PM" gives 19:30, "12:15 PM" stays 12:15 and "12:15 AM" gives 0:15. Text without a
+    /// colon or marker gives TimeSpan.Zero. Non-numeric parts throw.
     /// </summary>
     public static TimeSpan PM_AMTimeFrom(string s)
     {
@@ -148,6 +148,7 @@ public class DTime
             if (pos2 > pos)
             {
                 if (hr != 12 && result == "PM") hr += 12;
+                if (hr == 12 && result == "AM") hr = 0;
                 // Keeps the hour below 24 so the TimeSpan has no day part.
                 hr %= 24;
                 int min = Convert.ToInt32(s.Substring(pos + 1, pos2 - pos - 1).Trim());

@@ -31,7 +31,9 @@ public class SignPad
     {
         byte[] barray = Convert.FromBase64String(s);
         MemoryStream ms = new MemoryStream(barray);
-        Image img = Image.FromStream(ms);
+        // A copy, so that the image no longer needs the stream that is closed below.
+        Image img;
+        using (Image read = Image.FromStream(ms)) img = new Bitmap(read);
         ms.Close();
         return img;
     }
@@ -48,7 +50,8 @@ public class SignPad
         Image img1 = this.img.GetThumbnailImage(200, 200 * img.Height / img.Width, abort, System.IntPtr.Zero);
         MemoryStream ms = new MemoryStream();
         img1.Save(ms, ImageFormat.Jpeg);
-        string s = Convert.ToBase64String(ms.GetBuffer());
+        img1.Dispose();
+        string s = Convert.ToBase64String(ms.ToArray());
         int n = s.Length;
         ms.Close();
 
@@ -59,11 +62,15 @@ public class SignPad
     {
         // The bitmap takes the box size at this moment. Resizing the box later does not resize the
         // drawing surface until Clear runs again.
+        Image oldImg = img;
+        Graphics oldGr = gr_;
         img = new Bitmap(pic_.Width, pic_.Height);
         gr_ = Graphics.FromImage(this.img);
         gr_.Clear(Color.White);
         gr_.Save();
         pic_.Image = img;
+        if (oldGr != null) oldGr.Dispose();
+        if (oldImg != null) oldImg.Dispose();
         draw = false;
         old = Point.Empty;
     }
@@ -90,7 +97,8 @@ public class SignPad
         if (e.Button == MouseButtons.Left)
         {
             Pen P = new Pen(Brushes.Black, 5);
-            gr_.DrawLine(P, e.Location, old);            
+            gr_.DrawLine(P, e.Location, old);
+            P.Dispose();
             gr_.Save();
             pic_.Image = img;
             old = e.Location;

@@ -10,7 +10,7 @@ using Xunit;
 
 public class DataGridTests : IDisposable
 {
-    const int Id = 0, Name = 1, Active = 2, Born = 3, Tags = 4, Level = 5, Phone = 6;
+    const int Id = 0, Name = 1, Active = 2, Born = 3, Tags = 4, Level = 5, Phone = 6, Rank = 7;
 
     readonly Db db = new Db("Ann", "Bob", "Cid");
     readonly DataGridView view = new DataGridView { AllowUserToAddRows = false };
@@ -81,9 +81,26 @@ public class DataGridTests : IDisposable
         Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM people WHERE Name = 'Bob'"));
     }
 
+    // Keeps the rows whose phone holds the search text without its dashes and brackets.
+    class PhoneFilter : TextSearchFilterPanel<Person>
+    {
+        public override bool IsValid(Person item) { return (item.Phone ?? "").Contains(phoneClearSearch); }
+    }
+
     [Fact]
     public void FilterPanelRunsInMemoryOrAsTheQuery()
     {
+        db.Scalar("UPDATE people SET Phone = '5551234' WHERE Name = 'Ann'");
+        db.Scalar("UPDATE people SET Phone = '7770000' WHERE Name = 'Cid'");
+        var phone = new PhoneFilter();
+        var search = Ui.Find<TextBox>(phone.Create());
+        search.Text = "(555)";
+        var byPhone = Bound(phone);
+        Assert.Equal(new[] { "Ann" }, Column(view, Name));
+        search.Text = "777-";
+        byPhone.Bind();
+        Assert.Equal(new[] { "Cid" }, Column(view, Name));
+
         var filter = new TextSearchFilterPanel<Person>();
         filter.Create();
         filter.Validate = p => p.Name != "Bob";
@@ -100,7 +117,7 @@ public class DataGridTests : IDisposable
         other.Open();
         using (var command = other.CreateCommand())
         {
-            command.CommandText = "CREATE TABLE people (Id INTEGER PRIMARY KEY, Name TEXT, Active INTEGER, Born DATETIME, Tags TEXT, Level INTEGER, Phone TEXT, Created TEXT);"
+            command.CommandText = "CREATE TABLE people (Id INTEGER PRIMARY KEY, Name TEXT, Active INTEGER, Born DATETIME, Tags TEXT, Level INTEGER, Phone TEXT, Rank INTEGER, Created TEXT);"
                 + "INSERT INTO people (Name) VALUES ('Cora')";
             command.ExecuteNonQuery();
         }
@@ -156,8 +173,10 @@ public class DataGridTests : IDisposable
         data.Get(x => x.Phone).Mask = ">LL-0000";
         Ui.Answer<AskText>(f => Ui.Click(f, "Ok"));
         data.EditCell(bob, Phone);
+        Ui.Answer<AskText>(f => { Ui.Find<MaskedTextBox>(f).Text = "12"; Ui.Click(f, "Ok"); });
+        data.EditCell(bob, Rank);
 
-        Assert.Equal(new object[] { "Rob", 1L, 5L, "x;y;q", new DateTime(2001, 2, 3), "XY-0001" }, db.Row("SELECT Name, Active, Level, Tags, Born, Phone FROM people WHERE Id = 2"));
+        Assert.Equal(new object[] { "Rob", 1L, 5L, "x;y;q", new DateTime(2001, 2, 3), "XY-0001", 12L }, db.Row("SELECT Name, Active, Level, Tags, Born, Phone, Rank FROM people WHERE Id = 2"));
         Assert.Equal("Rob", view[Name, 1].Value);
     }
 

@@ -15,6 +15,7 @@ public class Person
     public string Tags { get; set; }
     public int Level { get; set; }
     public string Phone { get; set; }
+    public int? Rank { get; set; }
     [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
     public string Created { get; set; }
     [NotMapped]
@@ -33,7 +34,7 @@ public class Db : IDisposable
     {
         Connection.Open();
         Scalar("CREATE TABLE people (Id INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL, Active INTEGER NOT NULL DEFAULT 0, "
-            + "Born DATETIME, Tags TEXT, Level INTEGER NOT NULL DEFAULT 0 CHECK (Level < 100), Phone TEXT, Created TEXT DEFAULT CURRENT_TIMESTAMP)");
+            + "Born DATETIME, Tags TEXT, Level INTEGER NOT NULL DEFAULT 0 CHECK (Level < 100), Phone TEXT, Rank INTEGER, Created TEXT DEFAULT CURRENT_TIMESTAMP)");
         foreach (var name in names) Scalar("INSERT INTO people (Name) VALUES (@p0)", name);
         SQLCommandFactory.Current = new SQLCommandFactory(() => Connection);
     }

@@ -231,5 +231,10 @@ public class TextExtractionTests
         strategy.RenderText(Word("Far", 10, 25, 664));
         strategy.EndTextBlock();
         Assert.Equal("Hello  World\nNext\n\n  Far", strategy.GetResultantText());
+
+        var single = new MySimpleTextExtractionStrategy(lines => 5f);
+        single.RenderText(Word("Alone", 10, 35, 700));
+        Assert.Equal("  Alone", single.GetResultantText());
+        Assert.Equal("", new MySimpleTextExtractionStrategy(lines => 5f).GetResultantText());
     }
 }

@@ -62,6 +62,7 @@ public class DTimeTests
         Assert.Equal("01:05 PM", DTime.ToPM_AM_Time(new TimeSpan(13, 5, 0)));
         Assert.Equal(new TimeSpan(19, 30, 0), DTime.PM_AMTimeFrom("7:30 pm"));
         Assert.Equal(new TimeSpan(12, 15, 0), DTime.PM_AMTimeFrom("12:15 PM"));
+        Assert.Equal(new TimeSpan(0, 15, 0), DTime.PM_AMTimeFrom("12:15 AM"));
         Assert.Equal("03/07/2024 - 03/08/2024", DTime.IntervalText(When, new DTime(new DateTime(2024, 3, 8))));
         Assert.Equal("03/07/2024", DTime.IntervalTextEx(new DateTime(2024, 3, 7, 9, 0, 0), new DateTime(2024, 3, 7, 17, 0, 0)));
     }
@@ -216,6 +217,8 @@ public class RecordTests
         Assert.False(equal.IsEqual(new Record("a", 1, "b", "x"), new Record("a", 1, "b", "y")));
         Assert.True(equal.IsEqual(null, null));
         Assert.False(equal.IsEqual(new Record("a", 1, "b", "x"), null));
+        Assert.True(equal.IsEqual(new Record("a", null, "b", "x"), new Record("a", null, "b", "x")));
+        Assert.False(equal.IsEqual(new Record("a", null, "b", "x"), new Record("a", 1, "b", "x")));
     }
 }
 
@@ -262,19 +265,20 @@ public class PackTests
         Assert.Equal(new[] { "name" }, back.keys());
         Assert.False(Pack.UnpackRecord(back, new byte[] { (byte)System.Data.DbType.Int32, 8, 1 }));
 
-        var list = Pack.UnpackRecordList<Record>(Pack.PackRecordList(new[] { rec, new Record("name", "Bob", "age", 40) }));
-        Assert.Equal(new[] { "Ann", "Bob" }, list.Select(r => r.getString("name")));
+        var list = Pack.UnpackRecordList<Record>(Pack.PackRecordList(new[] { rec, new Record("name", "Zoë", "age", 40) }));
+        Assert.Equal(new[] { "Ann", "Zoë" }, list.Select(r => r.getString("name")));
         Assert.Equal(40, list[1].getInt("age"));
         Assert.Throws<Exception>(() => Pack.PackRecordList(new[] { rec, new Record("name", "Bob") }));
     }
 
     [Fact]
-    public void Crypto3DESRoundTripsWholeBlocks()
+    public void Crypto3DESRoundTripsTexts()
     {
         var des = new Crypto3DES("8bytekey");
         var secret = des.Encrypt3DES("sixteen chars ok");
         Assert.NotEqual("sixteen chars ok", secret);
         Assert.Equal("sixteen chars ok", des.Decrypt3DES(secret));
+        Assert.Equal("short", des.Decrypt3DES(des.Encrypt3DES("short")));
         var latin = new Crypto3DES("Schlüss1") { Encoding = Encoding.GetEncoding("ISO-8859-1") };
         Assert.Equal("sixteen chars ok", latin.Decrypt3DES(latin.Encrypt3DES("sixteen chars ok")));
     }
@@ -351,6 +355,7 @@ public class LoggerTests : IDisposable
         typeof(Logger).GetField("path_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         Logger.Level = 0;
         Logger.Flags.Clear();
+        Logger.MultiThread = false;
         Directory.Delete(Path.GetDirectoryName(path), true);
     }
 
@@ -376,6 +381,14 @@ public class LoggerTests : IDisposable
         LoadOrders();
         System.Diagnostics.Trace.Listeners.Remove(listener);
         Assert.Equal(new[] { "LoadOrders called by LevelsAndFlagsChooseWhatIsWritten", "End of LoadOrders" }, trace.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+
+        // A write that fails leaves the other threads free to log.
+        Logger.MultiThread = true;
+        Logger.Path = Path.GetDirectoryName(path);
+        Assert.ThrowsAny<Exception>(() => Logger.Log("to a folder"));
+        Logger.Path = path;
+        Assert.True(System.Threading.Tasks.Task.Run(() => Logger.Log("other thread")).Wait(5000));
+        Assert.EndsWith("\tother thread", File.ReadAllLines(path).Last());
     }
 
     static void LoadOrders()

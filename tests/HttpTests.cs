@@ -40,7 +40,7 @@ public class HttpTests : IDisposable
             try { context = server.GetContext(); } catch (HttpListenerException) { return; } catch (ObjectDisposedException) { return; }
             string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
             var reply = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.ContentType + " " + body + " ø");
-            context.Response.ContentType = "text/plain; charset=utf-8";
+            context.Response.ContentType = "text/plain; charset=" + (context.Request.RawUrl.EndsWith("bad") ? "bad" : "utf-8");
             context.Response.ContentLength64 = reply.Length;
             context.Response.OutputStream.Write(reply, 0, reply.Length);
             context.Response.Close();
@@ -53,14 +53,16 @@ public class HttpTests : IDisposable
     public void PostsAndGetsText()
     {
         string resp = null;
-        Assert.True(Http.postForm(url, ref resp, new Dictionary<string, string> { { "a", "1+1" }, { "b", "x" } }));
-        Assert.Equal("POST application/x-www-form-urlencoded a=1%2B1&b=x ø", resp);
+        Assert.True(Http.postForm(url, ref resp, new Dictionary<string, string> { { "a", "1+1" }, { "b", "x&y=1%" } }));
+        Assert.Equal("POST application/x-www-form-urlencoded a=1%2B1&b=x%26y%3D1%25 ø", resp);
         Assert.True(Http.postForm(url, ref resp, "k", "v", "odd"));
         Assert.Equal("POST application/x-www-form-urlencoded  ø", resp);
         Assert.True(Http.postJSon(url, ref resp, "{\"n\":1}", 3));
         Assert.Equal("POST application/json {\"n\":1} ø", resp);
         Assert.True(Http.postXML(url, "<a/>", ref resp));
         Assert.Equal("POST text/xml; charset=utf-8 <a/> ø", resp);
+        // A reply that can't be read still frees its connection for the next request.
+        for (int i = 0; i < 3; i++) Assert.False(Http.postXML(url + "bad", "<a/>", ref resp));
         Assert.True(Http.getRequest(url + "x", ref resp));
         Assert.Equal("GET   ø", resp);
     }

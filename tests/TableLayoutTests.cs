@@ -124,10 +124,11 @@ public class TableLayoutTests : IDisposable
     public void ReadOnlyTablesReportNoEdits()
     {
         var template = new TableLayoutTemplate { ReadOnly = true };
-        Assert.True(template.Load("<table><tr><td type='text' member='Name'></td><td type='checkbox' member='Active'></td></tr></table>"));
+        Assert.True(template.Load("<table><tr><td type='text' member='Name'/><td type='checkbox' member='Active'></td></tr><tr><td/></tr></table>"));
         Assert.True(template.Make(new TableLayoutPanel(), editor));
         Assert.True(((TextBox)template.Fields[0].Control).ReadOnly);
         Assert.False(template.Fields[1].Control.Enabled);
+        Assert.Equal(new[] { 2, 1 }, template.Rows.Select(r => r.Cells.Count));
         Assert.False(new TableLayoutTemplate().Load("<div/>"));
     }
 }

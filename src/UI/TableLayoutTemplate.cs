@@ -370,7 +370,7 @@ namespace UI
 
                     // A table cell reads down to its nested TABLE and parses it; the rest of the
                     // TD is then skipped by the enclosing row loop.
-                    if ( type_.ToUpper() == "TABLE" )
+                    if ( type_.ToUpper() == "TABLE" && !r.IsEmptyElement )
                     {
                         while (r.Read())
                         {
@@ -395,9 +395,10 @@ namespace UI
                     {
                         text_ = r.ReadString();
                     }
-                    else
+                    else if (!r.IsEmptyElement)
                     {
-                        // Other types skip their content up to the TD end tag.
+                        // Other types skip their content up to the TD end tag; a self-closing TD
+                        // has none.
                         while (r.Read())
                         {
                             if (r.Name.ToUpper() == "TD" && r.NodeType == XmlNodeType.EndElement)

@@ -42,6 +42,7 @@ namespace Utils
             dlg.Init(data);
             dlg.Text = data.Title;
             dlg.ShowDialog();
+            dlg.Dispose();
 
             return dlg.SelectedItem;
         }
@@ -439,7 +440,7 @@ namespace Utils
         {
             List<string> strs = new List<string>();
 
-            var minHeight = lines_.Where(x => x.Height > 0).Min(x => x.Height);
+            var minHeight = lines_.Where(x => x.Height > 0).Select(x => x.Height).DefaultIfEmpty(1f).Min();
             var width = getter_(lines_);
 
             foreach(var line in lines_)
@@ -645,7 +646,7 @@ namespace Utils
                 }
                 else if (o.GetType() == typeof(string))
                 {
-                    obb = Encoding.ASCII.GetBytes(o as string);
+                    obb = Encoding.UTF8.GetBytes(o as string);
                     type = (byte)DbType.String;
                 }
                 else if (o.GetType() == typeof(DateTime))
@@ -774,7 +775,7 @@ namespace Utils
                         }
                         else
                         {
-                            res = Encoding.ASCII.GetString(data);
+                            res = Encoding.UTF8.GetString(data);
                         }
                         break;
                     case DbType.DateTime:
@@ -946,7 +947,7 @@ namespace Utils
         }
         public override bool Compare(T item1, T item2)
         {
-            return !fields_.Any(f => !item1.get(f).Equals(item2.get(f)));
+            return !fields_.Any(f => !Equals(item1.get(f), item2.get(f)));
         }
 
     }

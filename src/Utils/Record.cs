@@ -144,7 +144,7 @@ namespace Utils
         
         public static string asString(object o)
         {
-            return o == null ? "" : o as string;
+            return o == null ? "" : o.ToString();
         }
         
         public static DTime asDate(object val)

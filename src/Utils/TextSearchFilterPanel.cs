@@ -24,8 +24,7 @@ namespace Utils
         string phoneClearSearch_ = null;
         protected string phoneClearSearch
         {
-            // Cached on first read and never reset, so later edits to the search text do not
-            // change it.
+            // Cached on first read until the search text changes.
             get { return phoneClearSearch_ ?? (phoneClearSearch_ = phoneClear(Search)); }
         }
 
@@ -55,6 +54,7 @@ namespace Utils
 
         void txtSearch_TextChanged(object sender, EventArgs e)
         {
+            phoneClearSearch_ = null;
             RaiseOnChange();
         }
 

@@ -496,9 +496,11 @@ namespace Utils
             if (ia.ShowDialog() == DialogResult.OK)
             {
                 value = ia.PairValue.Key;
+                ia.Dispose();
                 return true;
             }
 
+            ia.Dispose();
             return false;
         }
 
@@ -521,10 +523,12 @@ namespace Utils
                 // Keys are cast to string, so multi-select needs string keys. The result is the
                 // chosen keys joined with the delimiter, e.g. "a;b".
                 value = string.Join(delimeter, ia.Values.Select(x => (KeyValuePair<object, string>)x).Select(x => (string)x.Key));
+                ia.Dispose();
 
                 return true;
             }
 
+            ia.Dispose();
             return false;
         }
 
@@ -616,6 +620,7 @@ namespace Utils
                     if (ia.ShowDialog() == DialogResult.OK)
                         value = ia.Value.Trim();
                 }
+                ia.Dispose();
 
                 // This check runs even after a cancelled dialog, so an empty not-null string stops
                 // the edit before anything is written.
@@ -636,6 +641,7 @@ namespace Utils
                 {
                     value = (DateTime?)(ia.Date == null ? (DateTime?)null : ia.Date.Date);
                 }
+                ia.Dispose();
             }
             else
             {
@@ -644,10 +650,11 @@ namespace Utils
 
                 if (column.Mask != null) ia.Mask = column.Mask;
 
-                // The text is converted to the exact property type, and input that does not parse
-                // throws out of EditCell.
+                // The text is converted to the property type, or to the type a nullable one wraps,
+                // and input that does not parse throws out of EditCell.
                 if (ia.ShowDialog() == DialogResult.OK)
-                    value = Convert.ChangeType(ia.Value, column.Property.Property.PropertyType);
+                    value = Convert.ChangeType(ia.Value, utype ?? type);
+                ia.Dispose();
 
             }
 

@@ -89,7 +89,8 @@ namespace Utils
 
             byte[] ByteArrayOutput = Decrypt3DESBytes(ByteArrayInput);
 
-            String ret = Encoding.GetString(ByteArrayOutput);
+            // The zeros that pad the last block are not part of the text.
+            String ret = Encoding.GetString(ByteArrayOutput).TrimEnd('\0');
 
             return ret;
         }

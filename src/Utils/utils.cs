@@ -33,10 +33,8 @@ namespace Utils
             {
                 foreach (var key in form.Keys)
                 {
-                    // Only '+' is replaced by %2B. Keys and all other characters are sent as
-                    // given, joined as key=value pairs with '&'. A null value throws
-                    // NullReferenceException.
-                    list.Add(key + '=' + form[key].Replace("+", "%2B"));
+                    // Keys and values are URL-encoded and joined as key=value pairs with '&'.
+                    list.Add(System.Net.WebUtility.UrlEncode(key) + '=' + System.Net.WebUtility.UrlEncode(form[key]));
                 }
             }
 
@@ -50,55 +48,61 @@ namespace Utils
             //отправка запроса и получение ответа
             var resp = (System.Net.HttpWebResponse)req.GetResponse();
 
-            string result = "";
-
-            //чтение тела ответа
-            var dataStream = resp.GetResponseStream();
-            var responseReader = new System.IO.StreamReader(dataStream, Encoding.GetEncoding(resp.CharacterSet));
-            // A chunk of zero or less reads the whole body at once. A positive chunk reads it in
-            // blocks of that many chars.
-            if (chunk <= 0)
+            try
             {
-                result = responseReader.ReadToEnd();
-            }
-            else
-            {
-                result = "";
+                string result = "";
 
-                char[] ret = new char[chunk];
-
-                var cnt = responseReader.ReadBlock(ret, 0, chunk);
-
-                // A failure mid-read is logged with the number of chars already read, and the
-                // partial text is still kept.
-                try
+                //чтение тела ответа
+                var dataStream = resp.GetResponseStream();
+                var responseReader = new System.IO.StreamReader(dataStream, Encoding.GetEncoding(resp.CharacterSet));
+                // A chunk of zero or less reads the whole body at once. A positive chunk reads it in
+                // blocks of that many chars.
+                if (chunk <= 0)
                 {
-                    while (cnt > 0)
+                    result = responseReader.ReadToEnd();
+                }
+                else
+                {
+                    result = "";
+
+                    char[] ret = new char[chunk];
+
+                    var cnt = responseReader.ReadBlock(ret, 0, chunk);
+
+                    // A failure mid-read is logged with the number of chars already read, then
+                    // thrown on, so a partial body is never taken for the reply.
+                    try
                     {
-                        result += new string(ret, 0, cnt);
-                        ret = new char[chunk];
-                        cnt = responseReader.ReadBlock(ret, 0, chunk);
+                        while (cnt > 0)
+                        {
+                            result += new string(ret, 0, cnt);
+                            ret = new char[chunk];
+                            cnt = responseReader.ReadBlock(ret, 0, chunk);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        string s = result.Length.ToString() + "-";
+                        s += String.Format("Exception: {0}", ex.Message);
+                        Logger.Log(s);
+                        throw;
                     }
                 }
-                catch (Exception ex)
-                {
-                    string s = result.Length.ToString() + "-";
-                    s += String.Format("Exception: {0}", ex.Message);
-                    Logger.Log(s);
-                }
-            }
             
 
-            // GetResponse throws on error statuses, so a false result here means another success
-            // code such as 201, and response is left unchanged.
-            if (resp.StatusCode == System.Net.HttpStatusCode.OK)
-            {
-                ok = true;
+                // GetResponse throws on error statuses, so a false result here means another success
+                // code such as 201, and response is left unchanged.
+                if (resp.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    ok = true;
 
-                response = result;
+                    response = result;
+                }
             }
-
-            resp.Close();
+            finally
+            {
+                resp.Close();
+            }
 
             return ok;
         }
@@ -309,13 +313,18 @@ namespace Utils
         {
             if (mut_ != null) mut_.WaitOne();
 
-            // Each line holds the date with '/' separators, the time, a tab and the message, ended
-            // by CRLF.
-            string ss = String.Format("{0} {1}\t{2}\r\n", DTime.ToMMddyyyy(DateTime.Now.Date, "/"), DTime.ToPM_AM_Time(DateTime.Now.TimeOfDay), s);
-            
-            File.AppendAllText(path, ss);
-            
-            if (mut_ != null) mut_.ReleaseMutex();
+            try
+            {
+                // Each line holds the date with '/' separators, the time, a tab and the message,
+                // ended by CRLF.
+                string ss = String.Format("{0} {1}\t{2}\r\n", DTime.ToMMddyyyy(DateTime.Now.Date, "/"), DTime.ToPM_AM_Time(DateTime.Now.TimeOfDay), s);
+
+                File.AppendAllText(path, ss);
+            }
+            finally
+            {
+                if (mut_ != null) mut_.ReleaseMutex();
+            }
         }
 
         public static void Trace(string s)

@@ -85,6 +85,7 @@ namespace Utils.Dialog
                     {
                         gv.Rows[e.RowIndex].Cells[cText.Index].Value = f.Value;
                     }
+                    f.Dispose();
                 }
         }
 

@@ -14,6 +14,7 @@ namespace Utils.Service
             if (KDC.App.Icon != null)
                 f.Icon = KDC.App.Icon;
             f.ShowDialog();
+            f.Dispose();
         }
     }
 }
