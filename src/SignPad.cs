@@ -52,7 +52,6 @@ public class SignPad
         img1.Save(ms, ImageFormat.Jpeg);
         img1.Dispose();
         string s = Convert.ToBase64String(ms.ToArray());
-        int n = s.Length;
         ms.Close();
 
         return s;

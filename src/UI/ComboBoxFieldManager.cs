@@ -34,8 +34,7 @@ namespace UI
                     items = (List<KeyValuePair<object, string>>) prop.GetValue(Editor);
                     foreach (var kv in items)
                     {
-                        var obj = kv;
-                        box.Items.Add(obj);
+                        box.Items.Add(kv);
                     }
                 }
             }

@@ -75,8 +75,7 @@ namespace UI
         }
         public bool CreateLayout(TableLayoutPanel layout)
         {
-            bool result = template_.Make(layout, this);
-            return result;
+            return template_.Make(layout, this);
         }
      
         /// <summary>

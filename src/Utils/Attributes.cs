@@ -459,9 +459,7 @@ namespace Utils
                 strs.Add(ss);
             }
             
-            var res = String.Join("\n", strs);
-            
-            return res;
+            return String.Join("\n", strs);
         }
 
         public virtual void RenderText(iTextSharp.text.pdf.parser.TextRenderInfo renderInfo)
@@ -736,7 +734,7 @@ namespace Utils
                 MemoryStream s = new MemoryStream(bb, start, bb.Length - start);
                 byte type = (byte)s.ReadByte();
                 start += 1;
-                if (type == (byte)0) return null;
+                if (type == 0) return null;
 
                 byte fl = (byte)s.ReadByte();
                 start += 1;

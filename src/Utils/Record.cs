@@ -101,8 +101,7 @@ namespace Utils
         public byte[] getBlob(string member)
         {
             object val = get(member);
-            byte[] bb = (byte[])val;
-            return bb;
+            return (byte[])val;
         }
         
         public bool getCheckListValue(string member, int index)

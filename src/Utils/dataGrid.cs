@@ -189,21 +189,19 @@ namespace Utils
 
         public static PropertyInfo GetMember(Expression<Func<T, object>> property)
         {
-            var ex = property;
-            
-            if (ex == null) throw new ArgumentNullException("method");
+            if (property == null) throw new ArgumentNullException("method");
 
             MemberExpression operand = null;
 
             // A value-type property such as x => x.Id is boxed to object, so the body arrives
             // wrapped in a Convert node.
-            if (ex.Body.NodeType == ExpressionType.Convert)
+            if (property.Body.NodeType == ExpressionType.Convert)
             {
-                operand = ((UnaryExpression)ex.Body).Operand as MemberExpression;
+                operand = ((UnaryExpression)property.Body).Operand as MemberExpression;
             }
-            else if (ex.Body.NodeType == ExpressionType.MemberAccess)
+            else if (property.Body.NodeType == ExpressionType.MemberAccess)
             {
-                operand = ex.Body as MemberExpression;
+                operand = property.Body as MemberExpression;
             }
 
             // Anything other than a direct member access, such as a method call, throws here. A
@@ -586,8 +584,6 @@ namespace Utils
             
             var type = prop.PropertyType;
             var utype = Nullable.GetUnderlyingType(type);
-            var isValueType = prop.PropertyType.IsValueType;
-            var isNotNull = column.IsNotNull;
 
             LoadValues(column);
 
@@ -639,7 +635,7 @@ namespace Utils
 
                 if (ia.ShowDialog() == DialogResult.OK)
                 {
-                    value = (DateTime?)(ia.Date == null ? (DateTime?)null : ia.Date.Date);
+                    value = ia.Date == null ? (DateTime?)null : ia.Date.Date;
                 }
                 ia.Dispose();
             }

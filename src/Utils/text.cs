@@ -90,9 +90,7 @@ namespace Utils
             byte[] ByteArrayOutput = Decrypt3DESBytes(ByteArrayInput);
 
             // The zeros that pad the last block are not part of the text.
-            String ret = Encoding.GetString(ByteArrayOutput).TrimEnd('\0');
-
-            return ret;
+            return Encoding.GetString(ByteArrayOutput).TrimEnd('\0');
         }
         #endregion
     }
@@ -201,8 +199,7 @@ namespace Utils
         {
             if (String.IsNullOrEmpty(s))
                 return false;
-            string ss = s;
-            foreach (char c in ss)
+            foreach (char c in s)
                 if (!digits.Contains(c))
                     return false;
             return true;

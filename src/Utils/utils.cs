@@ -119,9 +119,7 @@ namespace Utils
 
             try
             {
-                var sbuf = data;
-
-                var sbytes = Encoding.UTF8.GetBytes(sbuf);
+                var sbytes = Encoding.UTF8.GetBytes(data);
 
                 // ContentLength must be set before GetRequestStream opens the body stream.
                 req.ContentLength = sbytes.Length;
