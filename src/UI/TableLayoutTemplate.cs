@@ -171,24 +171,24 @@ namespace UI
                     }
                     // Editor, read-only flag and cell must be set before CreateControl, which
                     // reads all three.
-                    var ctl_ = fm == null ? null : fm.CreateControl();
+                    var ctl = fm == null ? null : fm.CreateControl();
                     // The field is listed even when its control comes back null.
                     if (fm != null) Fields.Add(fm);
-                    if (ctl_ != null)
+                    if (ctl != null)
                     {
-                        ctl_.Dock = DockStyle.Fill;
+                        ctl.Dock = DockStyle.Fill;
                         // The control's Tag holds its cell; the date and button managers reuse
                         // Tag, and date values overwrite it.
-                        ctl_.Tag = cell;
-                        layout.Controls.Add(ctl_, col, row);
-                        layout.SetColumnSpan(ctl_, cell.ColSpan);
-                        layout.SetRowSpan(ctl_, cell.RowSpan);
+                        ctl.Tag = cell;
+                        layout.Controls.Add(ctl, col, row);
+                        layout.SetColumnSpan(ctl, cell.ColSpan);
+                        layout.SetRowSpan(ctl, cell.RowSpan);
                         if (cell.Width > 0)
                         {
                             // Fixing both the minimum and maximum width pins the control to
                             // exactly the cell width.
-                            ctl_.MaximumSize = new System.Drawing.Size(cell.Width, ctl_.MaximumSize.Height);
-                            ctl_.MinimumSize = new System.Drawing.Size(cell.Width, ctl_.MinimumSize.Height);
+                            ctl.MaximumSize = new System.Drawing.Size(cell.Width, ctl.MaximumSize.Height);
+                            ctl.MinimumSize = new System.Drawing.Size(cell.Width, ctl.MinimumSize.Height);
                             while (layout.ColumnStyles.Count < layout.ColumnCount)
                             {
                                 layout.ColumnStyles.Add(new ColumnStyle());
@@ -203,12 +203,12 @@ namespace UI
                         }
                         if (cell.Height > 0)
                         {
-                            ctl_.MaximumSize = new System.Drawing.Size(ctl_.MaximumSize.Width, cell.Height);
-                            ctl_.MinimumSize = new System.Drawing.Size(ctl_.MinimumSize.Width, cell.Height);
+                            ctl.MaximumSize = new System.Drawing.Size(ctl.MaximumSize.Width, cell.Height);
+                            ctl.MinimumSize = new System.Drawing.Size(ctl.MinimumSize.Width, cell.Height);
                         }
                         if (cell.Style.Contains("hidden"))
                         {
-                            ctl_.Visible = false;
+                            ctl.Visible = false;
                         }
                     }
                     // Column advances by the span; cells spanning rows from above are not skipped,

@@ -229,19 +229,19 @@ namespace Utils
         }
 
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void tbNewItem_Click(object sender, EventArgs e)
         {
             data_.CreateNewItem();
         }
 
-        private void toolStripButton2_Click_1(object sender, EventArgs e)
+        private void tbSaveItem_Click(object sender, EventArgs e)
         {
             string msg = string.Empty;
             if (!data_.SaveNewItem(ref msg))
                 MessageBox.Show(msg);
         }
 
-        private void toolStripButton3_Click(object sender, EventArgs e)
+        private void tbCancelItem_Click(object sender, EventArgs e)
         {
             data_.CancelNewItem();
         }
@@ -335,7 +335,7 @@ namespace Utils
             this.tbNewItem.RightToLeftAutoMirrorImage = true;
             this.tbNewItem.Size = new System.Drawing.Size(23, 22);
             this.tbNewItem.Text = "Add new";
-            this.tbNewItem.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this.tbNewItem.Click += new System.EventHandler(this.tbNewItem_Click);
             // 
             // tbSaveItem
             // 
@@ -346,7 +346,7 @@ namespace Utils
             this.tbSaveItem.Size = new System.Drawing.Size(35, 22);
             this.tbSaveItem.Text = "Save";
             this.tbSaveItem.Visible = false;
-            this.tbSaveItem.Click += new System.EventHandler(this.toolStripButton2_Click_1);
+            this.tbSaveItem.Click += new System.EventHandler(this.tbSaveItem_Click);
             // 
             // tbCancelItem
             // 
@@ -357,7 +357,7 @@ namespace Utils
             this.tbCancelItem.Size = new System.Drawing.Size(47, 22);
             this.tbCancelItem.Text = "Cancel";
             this.tbCancelItem.Visible = false;
-            this.tbCancelItem.Click += new System.EventHandler(this.toolStripButton3_Click);
+            this.tbCancelItem.Click += new System.EventHandler(this.tbCancelItem_Click);
             // 
             // DataGridDialog
             // 

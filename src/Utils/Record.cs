@@ -49,9 +49,9 @@ namespace Utils
             if (i < 0)
                 return ContainsKey(member) ? this[member] : null;
             string m = member.Substring(0, i);
-            string Right = member.Substring(i + 1);
+            string right = member.Substring(i + 1);
             IRecord r = getIRecord(m);
-            if (r != null) return r.get(Right);
+            if (r != null) return r.get(right);
             return null;
         }
 

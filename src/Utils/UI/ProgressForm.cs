@@ -100,7 +100,7 @@ namespace Utils.UI
         }
         public bool NeedToStop
         {
-            get { bool m_ = stop_; stop_ = false; return m_; }
+            get { bool stop = stop_; stop_ = false; return stop; }
         }
 
         #region IProgressForm Members
